@@ -296,11 +296,12 @@ namespace WifiLocator
         }
 
         /// <summary>
-        /// Builds a new server from the current ip and port fields, so setIP and setPort must be
-        /// called first for the new values to apply.
+        /// Stops the server, which holds the port, and builds a new one from the current ip and
+        /// port fields, so setIP and setPort must be called first for the new values to apply.
         /// </summary>
         public void restartServer()
         {
+            server.Stop();
             server = new Server();
             server.ip = ip;
             server.port = port;

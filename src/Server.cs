@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace WifiLocator
+{
+    /// <summary>
+    /// Listens for the phones on ip:port. Each line a phone sends is one report for
+    /// Client.parseMessage; the phone is known by its remote IP address.
+    /// </summary>
+    public class Server
+    {
+        private static readonly string[] colors = { "Red", "Blue", "Green", "Orange", "Purple", "Brown", "Magenta", "Teal" };
+
+        private TcpListener listener;
+
+        public IPAddress ip { get; set; }
+        public int port { get; set; }
+        public List<Client> Clients { get; } = new List<Client>();
+
+        /// <summary>
+        /// The listening loop: serves each connection on a thread of its own until Stop is called.
+        /// </summary>
+        public void Run()
+        {
+            try
+            {
+                listener = new TcpListener(ip, port);
+                listener.Start();
+                Console.WriteLine("Server běží na {0}:{1}", ip, port);
+                while (true)
+                {
+                    TcpClient connection = listener.AcceptTcpClient();
+                    Thread thread = new Thread(() => serve(connection));
+                    thread.IsBackground = true;
+                    thread.Start();
+                }
+            }
+            catch (SocketException e)
+            {
+                // Stop ends AcceptTcpClient this way; a port that can't be taken ends up here too.
+                Console.WriteLine("Server ukončen: " + e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Makes Run return and frees the port.
+        /// </summary>
+        public void Stop()
+        {
+            if (listener != null) listener.Stop();
+        }
+
+        private void serve(TcpClient connection)
+        {
+            string address = ((IPEndPoint)connection.Client.RemoteEndPoint).Address.ToString();
+            try
+            {
+                using (StreamReader reader = new StreamReader(connection.GetStream()))
+                {
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        try
+                        {
+                            getClient(address).parseMessage(line);
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine("Chybná zpráva od {0}: {1}", address, e.Message);
+                        }
+                    }
+                }
+            }
+            catch (IOException e)
+            {
+                Console.WriteLine("Spojení s {0} přerušeno: {1}", address, e.Message);
+            }
+            connection.Close();
+        }
+
+        /// <summary>
+        /// Returns the client with this name, and adds one on the address's first report.
+        /// </summary>
+        private Client getClient(string address)
+        {
+            lock (Clients)
+            {
+                foreach (Client client in Clients)
+                {
+                    if (client.Name == address) return client;
+                }
+                Client newClient = new Client(Clients.Count + 1, address, colors[Clients.Count % colors.Length], 0, 0);
+                Clients.Add(newClient);
+                return newClient;
+            }
+        }
+    }
+}

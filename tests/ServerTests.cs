@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using WifiLocator;
+using Xunit;
+
+namespace WifiLocator.Tests
+{
+    public class ServerTests
+    {
+        [Fact]
+        public void phonesReportToServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            Server server = new Server();
+            server.ip = IPAddress.Loopback;
+            server.port = port;
+            Thread thread = new Thread(server.Run);
+            thread.Start();
+
+            using (TcpClient phone = connect(port))
+            {
+                StreamWriter writer = new StreamWriter(phone.GetStream()) { AutoFlush = true };
+                writer.WriteLine("Net(1,-x,aa:bb,4)");
+                writer.WriteLine("Net(1,-70,aa:bb,4)");
+                writer.WriteLine("Net(1,-60,aa:bb,4);Other(1,-80,cc:dd,4)");
+                waitFor(() => server.Clients.Count == 1 && server.Clients[0].signals.Count == 2);
+            }
+            Assert.Equal("127.0.0.1", server.Clients[0].Name);
+            Assert.Equal(new[] { 60, 80 }, server.Clients[0].signals.Select(s => s.Strenght));
+
+            using (TcpClient phone = connect(port))
+            {
+                StreamWriter writer = new StreamWriter(phone.GetStream()) { AutoFlush = true };
+                writer.WriteLine("Net(1,-50,aa:bb,4)");
+                waitFor(() => server.Clients[0].signals.Count == 1);
+            }
+            Assert.Single(server.Clients);
+
+            server.Stop();
+            Assert.True(thread.Join(5000));
+            TcpListener again = new TcpListener(IPAddress.Loopback, port);
+            again.Start();
+            again.Stop();
+        }
+
+        private static TcpClient connect(int port)
+        {
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    return new TcpClient("127.0.0.1", port);
+                }
+                catch (SocketException) when (i < 100)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
+            Assert.True(condition());
+        }
+    }
+}
