@@ -31,7 +31,7 @@ namespace WifiLocator
                 MainWindow.showAlert("Chyba nastavení", "Neplatná IP adresa: " + inputIP.Text);
                 return;
             }
-            if (!int.TryParse(inputPort.Text, out port) || port < IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
+            if (!int.TryParse(inputPort.Text, out port) || port <= IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
             {
                 MainWindow.showAlert("Chyba nastavení", "Neplatný port: " + inputPort.Text);
                 return;
