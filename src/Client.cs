@@ -56,14 +56,15 @@ namespace WifiLocator
 
         /// <summary>
         /// Replaces the whole signal list on each call, so readings never carry over between
-        /// messages. Entries are separated by ';' and look like "ssid(a,b,c,d)". For example,
-        /// "Net(x,-67,aa:bb,y)" gives strength 67 and MAC "aa:bb".
+        /// messages. The new list is built aside and set, with newData, only at the end, as the UI
+        /// thread reads it while the server thread parses; a message that throws leaves the last
+        /// list as it was. Entries are separated by ';' and look like "ssid(a,b,c,d)". For
+        /// example, "Net(x,-67,aa:bb,y)" gives strength 67 and MAC "aa:bb".
         /// </summary>
         public void parseMessage(string msg)
         {
             time = DateTime.Now;
-            newData = true;
-            signals = new List<Signal>();
+            List<Signal> signals = new List<Signal>();
             string[] rows = Regex.Split(msg, ";");
             foreach (string row in rows)
             {
@@ -95,6 +96,8 @@ namespace WifiLocator
                     }
                 }
             }
+            this.signals = signals;
+            newData = true;
         }
 
         const int max_tolerance_signal = 15;

@@ -98,11 +98,14 @@ namespace WifiLocator
         {
             // The client list is rebuilt from scratch on every 100 ms tick. Each entry is a plain
             // Grid, not a TreeViewItem, so the theme handlers skip these rows through their null
-            // check. The rows keep the white label set below.
+            // check. The rows keep the white label set below. The server thread adds to its list
+            // under a lock, so the tick works on a copy taken under the same lock.
+            List<Client> clients;
+            lock (server.Clients) clients = new List<Client>(server.Clients);
             treeClients.Items.Clear();
-            treeClientsLabel.Content = "Klienti (" + server.Clients.Count.ToString() + ")";
+            treeClientsLabel.Content = "Klienti (" + clients.Count.ToString() + ")";
 
-            foreach (Client client in server.Clients)
+            foreach (Client client in clients)
             {
                 Ellipse ellipsePointer = new Ellipse();
                 ellipsePointer.Width = 8;
@@ -155,7 +158,7 @@ namespace WifiLocator
                         labelStatus.Content = "X: " + point2 + " | Y: " + point3;
                     }
                     
-                    map.display(mapWindow, mapGridl, server.Clients);
+                    map.display(mapWindow, mapGridl, clients);
                     mapWindow.Children.Add(mapGridl);
                   }
                 else

@@ -16,6 +16,7 @@ namespace WifiLocator
         private static readonly string[] colors = { "Red", "Blue", "Green", "Orange", "Purple", "Brown", "Magenta", "Teal" };
 
         private TcpListener listener;
+        private readonly List<TcpClient> connections = new List<TcpClient>();
 
         public IPAddress ip { get; set; }
         public int port { get; set; }
@@ -34,6 +35,7 @@ namespace WifiLocator
                 while (true)
                 {
                     TcpClient connection = listener.AcceptTcpClient();
+                    lock (connections) connections.Add(connection);
                     Thread thread = new Thread(() => serve(connection));
                     thread.IsBackground = true;
                     thread.Start();
@@ -47,11 +49,15 @@ namespace WifiLocator
         }
 
         /// <summary>
-        /// Makes Run return and frees the port.
+        /// Makes Run return, frees the port and ends the phones' open connections.
         /// </summary>
         public void Stop()
         {
             if (listener != null) listener.Stop();
+            lock (connections)
+            {
+                foreach (TcpClient connection in connections) connection.Client.Shutdown(SocketShutdown.Both);
+            }
         }
 
         private void serve(TcpClient connection)
@@ -79,6 +85,7 @@ namespace WifiLocator
             {
                 Console.WriteLine("Spojení s {0} přerušeno: {1}", address, e.Message);
             }
+            lock (connections) connections.Remove(connection);
             connection.Close();
         }
 

@@ -38,7 +38,9 @@ namespace WifiLocator
         public void display()
         {
             panelClients.Children.Clear();
-            foreach (Client client in clients.ToArray())
+            Client[] snapshot;
+            lock (clients) snapshot = clients.ToArray();
+            foreach (Client client in snapshot)
             {
                 Label labelName = new Label();
                 labelName.Content = client.Name;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using WifiLocator;
 using Xunit;
 
@@ -30,6 +31,28 @@ namespace WifiLocator.Tests
 
             Assert.Equal(10, client.Position.X);
             Assert.Equal(10, client.Position.Y);
+        }
+
+        [Fact]
+        public void positionIsCalculatedWhileReportsArrive()
+        {
+            List<SignalMap> maps = new List<SignalMap> { squareMap("aa", 40, 80) };
+            Client client = new Client(1, "phone", "Red", 0, 0);
+            string report = "B(1,-50,bb,4);C(1,-90,cc,4);D(1,-60,dd,4);E(1,-70,ee,4);A(1,-40,aa,4)";
+            client.parseMessage(report);
+            bool reporting = true;
+            Thread server = new Thread(() => { while (reporting) client.parseMessage(report); });
+            server.Start();
+            try
+            {
+                for (int i = 0; i < 1000; i++) client.calculatePosition(maps);
+            }
+            finally
+            {
+                reporting = false;
+                server.Join();
+            }
+            Assert.Equal(10, client.Position.X);
         }
 
         [Fact]

@@ -44,7 +44,15 @@ namespace WifiLocator.Tests
             }
             Assert.Single(server.Clients);
 
-            server.Stop();
+            using (TcpClient phone = connect(port))
+            {
+                StreamWriter writer = new StreamWriter(phone.GetStream()) { AutoFlush = true };
+                writer.WriteLine("Net(1,-40,aa:bb,4)");
+                waitFor(() => server.Clients[0].signals[0].Strenght == 40);
+                server.Stop();
+                phone.ReceiveTimeout = 5000;
+                Assert.Equal(0, phone.GetStream().Read(new byte[1], 0, 1));
+            }
             Assert.True(thread.Join(5000));
             TcpListener again = new TcpListener(IPAddress.Loopback, port);
             again.Start();
