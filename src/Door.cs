@@ -30,7 +30,6 @@ namespace WifiLocator
         public void display(Canvas canvas, double meritko, double posunX, double posunY)
         { 
             Line line = new Line();
-            System.Windows.Media.BrushConverter converter = new System.Windows.Media.BrushConverter();
             line.Stroke = System.Windows.Media.Brushes.Black;
             // Line thickness scales with meritko so doors keep their proportions when zoomed.
             line.StrokeThickness = 3*meritko;
@@ -59,13 +58,13 @@ namespace WifiLocator
                 ctx.ArcTo(new System.Windows.Point(Point2.X * meritko + posunX, Point2.Y * meritko + posunY), new System.Windows.Size(Math.Abs((Point1.X - Point2.X) * meritko), Math.Abs((Point1.Y - Point2.Y) * meritko)), 0, false, sweep, true, false);
             }
             // The arc path is drawn 2 units thick, thinner than the 3-unit leaves.
-            System.Windows.Shapes.Path path1 = new System.Windows.Shapes.Path()
+            System.Windows.Shapes.Path arc = new System.Windows.Shapes.Path()
             {
                 Stroke = System.Windows.Media.Brushes.Black,
                 StrokeThickness = 2 * meritko,
                 Data = figure
             };
-            canvas.Children.Add(path1);
+            canvas.Children.Add(arc);
         }
     }
 }
