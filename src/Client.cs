@@ -76,20 +76,15 @@ namespace WifiLocator
                 if (match.Success)
                 { 
                     string[] vals = Regex.Split(match.Groups["msg"].Value, ",");
-                    List<string> list = new List<string>();
-                    foreach(string val in vals)
-                    {
-                        list.Add(val);
-                    }
                     // Only entries with exactly four values are kept; any other count is dropped
                     // silently. int.Parse throws if the second value is not an integer.
-                    if(list.Count == 4)
+                    if(vals.Length == 4)
                     {
                         string ssid = match.Groups["ssid"].Value;
                         // Strength is stored as an absolute value, so -67 and 67 are treated the
                         // same.
-                        int sila = Math.Abs(int.Parse(list[1]));
-                        string mac = list[2];
+                        int sila = Math.Abs(int.Parse(vals[1]));
+                        string mac = vals[2];
                         Console.WriteLine("H:" + mac + " - " + sila.ToString() +  " - " +  ssid);
                         Signal signal = new Signal(mac, sila, ssid);
                         signals.Add(signal);
@@ -138,7 +133,7 @@ namespace WifiLocator
                     }
                 }
                 // After the loop, tolerance is one more than the last value actually used, and
-                // line 190 logs that value.
+                // the "Tolerance" line at the end logs that value.
                 tolerance++;
             } while (points.Count == 0 && tolerance <= max_tolerance_signal);
 
@@ -182,9 +177,9 @@ namespace WifiLocator
                     if (newGroup)
                     {
                         Console.WriteLine("NEW POINT GROUP");
-                        PointGroup pgrup = new PointGroup();
-                        pgrup.Add(p);
-                        pointGroups.Add(pgrup);
+                        PointGroup pointGroup = new PointGroup();
+                        pointGroup.Add(p);
+                        pointGroups.Add(pointGroup);
                     }
                 }
 
