@@ -119,11 +119,11 @@ namespace WifiLocator
                 labelPointer.Foreground = Brushes.White;
 
                 Grid grid = new Grid();
-                ColumnDefinition whindow = new ColumnDefinition();
-                whindow.Width = new GridLength(10);
-                grid.ColumnDefinitions.Add(whindow);
-                ColumnDefinition windowName = new ColumnDefinition();
-                grid.ColumnDefinitions.Add(windowName);
+                ColumnDefinition columnPointer = new ColumnDefinition();
+                columnPointer.Width = new GridLength(10);
+                grid.ColumnDefinitions.Add(columnPointer);
+                ColumnDefinition columnName = new ColumnDefinition();
+                grid.ColumnDefinitions.Add(columnName);
 
 
                 Grid.SetColumn(ellipsePointer, 0);
@@ -146,20 +146,20 @@ namespace WifiLocator
                     // earlier carries over.
                     mapWindow.Children.Clear();
 
-                    Canvas mapGridl = new Canvas();
+                    Canvas mapLayer = new Canvas();
                     if (this.showMousePosition)
                     {
                         // Converts the cursor from mapWindow pixels to map units: take away the
                         // map offset, then divide by the scale. For example, X = 250, posunX = 50
                         // and Meritko = 2 give 100.
-                        double point2 = Math.Round((this.MousePosition.X - map.posunX) / map.Meritko);
-                        double point3 = Math.Round((this.MousePosition.Y - map.posunY) / map.Meritko);
+                        double mouseX = Math.Round((this.MousePosition.X - map.posunX) / map.Meritko);
+                        double mouseY = Math.Round((this.MousePosition.Y - map.posunY) / map.Meritko);
 
-                        labelStatus.Content = "X: " + point2 + " | Y: " + point3;
+                        labelStatus.Content = "X: " + mouseX + " | Y: " + mouseY;
                     }
                     
-                    map.display(mapWindow, mapGridl, clients);
-                    mapWindow.Children.Add(mapGridl);
+                    map.display(mapWindow, mapLayer, clients);
+                    mapWindow.Children.Add(mapLayer);
                   }
                 else
                 {
@@ -203,9 +203,9 @@ namespace WifiLocator
                 item.Foreground = Brushes.White;
                 foreach (object child in item.Items)
                 {
-                    TreeViewItem items = child as TreeViewItem;
-                    if (items == null) continue;
-                    items.Foreground = Brushes.White;
+                    TreeViewItem childItem = child as TreeViewItem;
+                    if (childItem == null) continue;
+                    childItem.Foreground = Brushes.White;
                 }
             }
 
@@ -244,9 +244,9 @@ namespace WifiLocator
                 item.Foreground = Brushes.Black;
                 foreach (object child in item.Items)
                 {
-                    TreeViewItem items = child as TreeViewItem;
-                    if (items == null) continue;
-                    items.Foreground = Brushes.Black;
+                    TreeViewItem childItem = child as TreeViewItem;
+                    if (childItem == null) continue;
+                    childItem.Foreground = Brushes.Black;
                 }
             }
             
@@ -272,8 +272,8 @@ namespace WifiLocator
 
         private void MenuItemInfo_Click(object sender, RoutedEventArgs e)
         {
-            InfoWindow winSetInfo = new InfoWindow();
-            winSetInfo.Show();
+            InfoWindow winInfo = new InfoWindow();
+            winInfo.Show();
         }
 
         private void MenuItemFileClose_Click(object sender, RoutedEventArgs e)
