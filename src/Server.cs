@@ -41,9 +41,10 @@ namespace WifiLocator
                     thread.Start();
                 }
             }
-            catch (SocketException e)
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
-                // Stop ends AcceptTcpClient this way; a port that can't be taken ends up here too.
+                // Stop ends AcceptTcpClient this way, or the next one with InvalidOperationException
+                // when it comes between two connections; a port that can't be taken ends up here too.
                 Console.WriteLine("Server ukončen: " + e.Message);
             }
         }
@@ -81,7 +82,7 @@ namespace WifiLocator
                     }
                 }
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException || e is InvalidOperationException)
             {
                 Console.WriteLine("Spojení s {0} přerušeno: {1}", address, e.Message);
             }

@@ -14,11 +14,7 @@ namespace WifiLocator.Tests
         [Fact]
         public void phonesReportToServer()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
+            int port = freePort();
             Server server = new Server();
             server.ip = IPAddress.Loopback;
             server.port = port;
@@ -57,6 +53,34 @@ namespace WifiLocator.Tests
             TcpListener again = new TcpListener(IPAddress.Loopback, port);
             again.Start();
             again.Stop();
+        }
+
+        [Fact]
+        public void stopWhileAPhoneConnectsEndsTheServerCleanly()
+        {
+            // A crash here takes the whole test run down with an unhandled exception.
+            for (int i = 0; i < 100; i++)
+            {
+                Server server = new Server();
+                server.ip = IPAddress.Loopback;
+                server.port = freePort();
+                Thread thread = new Thread(server.Run);
+                thread.Start();
+                using (TcpClient phone = connect(server.port))
+                {
+                    server.Stop();
+                    Assert.True(thread.Join(5000));
+                }
+            }
+        }
+
+        private static int freePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private static TcpClient connect(int port)
